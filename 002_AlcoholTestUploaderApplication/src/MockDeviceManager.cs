@@ -62,9 +62,9 @@ namespace AlcoholTestUploader.Application
                 Longitude = "N/A",
                 PolicOfDuty = "sd",
                 Temperature = 22,
-                TestResult = TestResultType.AlcoholLevel,
+                TestResult = TestResultType.饮酒,
                 TestTime = DateTime.Now.ToString("yyyy-MM-dd HH:mm"),
-                Unit = UnitType.BrAc,
+                Unit = UnitType.Mgl,
                 Id = 1,
             };
         }

@@ -1,0 +1,33 @@
+using System.Collections.Generic;
+using AlcoholTestUploader.Application;
+using AlcoholTestUploader.Core;
+using AlcoholTestUploader.Core.Interfaces;
+using AlcoholTestUploader.Core.Models;
+using Calroren.Common;
+using Xunit;
+
+namespace AlcoholTestUploader.Tests
+{
+    public class ApplicationTests
+    {
+        [Fact]
+        public void KeysAreTranslatedThroughTheRegisteredLocalizeService()
+        {
+            var service = new MemoryLocalizeService();
+            service.AddRange(new List<LocalizedString> { new LocalizedString("en-US", LocalizeConstString.LoginTitle, "Log in") });
+            SampleInjectorContainerManager.Container.RegisterInstance<ILocalizeService>(service);
+
+            Assert.Equal("Log in", LocalizeConstString.LoginTitle.ToLocalizeString());
+            Assert.Equal("[UnknownKey]", "UnknownKey".ToLocalizeString());
+        }
+
+        [Fact]
+        public void OnlyTheUsersPasswordLogsIn()
+        {
+            var usersManager = new UsersManager();
+
+            Assert.True(usersManager.CheckLogin("admin"));
+            Assert.False(usersManager.CheckLogin("888888"));
+        }
+    }
+}
