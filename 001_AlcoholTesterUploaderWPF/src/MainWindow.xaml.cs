@@ -84,7 +84,7 @@ namespace AlcoholTesterUploader.WPF
                                                                                                                                  .Current
                                                                                                                                  .Resources
                                                                                                                                      [
-                                                                                                                                         "ConnectDeviceClosedDetail"
+                                                                                                                                         "ConnectDeviceTiemOutDetail"
                                                                                                                                      ]
                                                                                                                            , MessageDialogStyle
                                                                                                                                  .Affirmative);

@@ -13,16 +13,16 @@ using AlcoholTesterUploader.WPF.Converters;
 using AlcoholTesterUploader.WPF.ViewModels;
 using Calroren.Common.Extensions;
 using Microsoft.Win32;
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.DocumentObjectModel.Tables;
-using MigraDoc.Rendering;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel.Tables;
+using MigraDocCore.Rendering;
 using NPOI.HSSF.UserModel;
 using NPOI.SS.UserModel;
 using SaveFileDialog = Microsoft.Win32.SaveFileDialog;
-using Section = MigraDoc.DocumentObjectModel.Section;
-using Style = MigraDoc.DocumentObjectModel.Style;
-using Table = MigraDoc.DocumentObjectModel.Tables.Table;
-using VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment;
+using Section = MigraDocCore.DocumentObjectModel.Section;
+using Style = MigraDocCore.DocumentObjectModel.Style;
+using Table = MigraDocCore.DocumentObjectModel.Tables.Table;
+using CellVerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment;
 
 namespace AlcoholTesterUploader.WPF.Views
 {
@@ -571,7 +571,7 @@ namespace AlcoholTesterUploader.WPF.Views
         {
             PageSetup pageSetup = new PageSetup();
             pageSetup.PageFormat = PageFormat.A4;
-            var pageSize = PdfSharp.PageSizeConverter.ToSize(PdfSharp.PageSize.A4);
+            var pageSize = PdfSharpCore.PageSizeConverter.ToSize(PdfSharpCore.PageSize.A4);
             return pageSetup;
         }
 
@@ -593,7 +593,7 @@ namespace AlcoholTesterUploader.WPF.Views
 
                 Table table = section.AddTable();
                 table.Style = "Table";
-                table.Borders.Color = Color.FromRgb(0, 153, 204);
+                table.Borders.Color = new Color(0, 153, 204);
                 table.Borders.Width = 0.25;
                 table.Borders.Left.Width = 0.5;
                 table.Borders.Right.Width = 0.5;
@@ -667,7 +667,7 @@ namespace AlcoholTesterUploader.WPF.Views
                 row.HeadingFormat = true;
                 row.Format.Alignment = ParagraphAlignment.Center;
                 row.Format.Font.Bold = true;
-                row.Shading.Color = Color.FromRgb(0, 153, 204);
+                row.Shading.Color = new Color(0, 153, 204);
 
                 // Here the indexes go straight into Cells, with no -1 test as in the Excel export,
                 // so this relies on every order resource being present and in range.
@@ -698,34 +698,34 @@ namespace AlcoholTesterUploader.WPF.Views
                 row.Cells[deviceNumberOrder].AddParagraph((string) Application.Current.Resources["GridDeviceNumberHeader"]);
                 row.Cells[deviceNumberOrder].Format.Font.Bold = false;
                 row.Cells[deviceNumberOrder].Format.Alignment = ParagraphAlignment.Left;
-                row.Cells[deviceNumberOrder].VerticalAlignment = VerticalAlignment.Bottom;
+                row.Cells[deviceNumberOrder].VerticalAlignment = CellVerticalAlignment.Bottom;
 
                 row.Cells[gridDataIdOrder].AddParagraph((string) Application.Current.Resources["GridDataIdHeader"]);
                 row.Cells[gridDataIdOrder].Format.Font.Bold = false;
                 row.Cells[gridDataIdOrder].Format.Alignment = ParagraphAlignment.Left;
-                row.Cells[gridDataIdOrder].VerticalAlignment = VerticalAlignment.Bottom;
+                row.Cells[gridDataIdOrder].VerticalAlignment = CellVerticalAlignment.Bottom;
 
                 row.Cells[gridTestTimeOrder].AddParagraph((string) Application.Current.Resources["GridTestTimeHeader"]);
                 row.Cells[gridTestTimeOrder].Format.Font.Bold = false;
                 row.Cells[gridTestTimeOrder].Format.Alignment = ParagraphAlignment.Left;
-                row.Cells[gridTestTimeOrder].VerticalAlignment = VerticalAlignment.Bottom;
+                row.Cells[gridTestTimeOrder].VerticalAlignment = CellVerticalAlignment.Bottom;
 
                 row.Cells[gridTemperatureOrder]
                     .AddParagraph((string) Application.Current.Resources["GridTemperatureHeader"]);
                 row.Cells[gridTemperatureOrder].Format.Font.Bold = false;
                 row.Cells[gridTemperatureOrder].Format.Alignment = ParagraphAlignment.Left;
-                row.Cells[gridTemperatureOrder].VerticalAlignment = VerticalAlignment.Bottom;
+                row.Cells[gridTemperatureOrder].VerticalAlignment = CellVerticalAlignment.Bottom;
 
                 row.Cells[gridAlcoholLevelOrder]
                     .AddParagraph((string) Application.Current.Resources["GridAlcoholLevelHeader"]);
                 row.Cells[gridAlcoholLevelOrder].Format.Font.Bold = false;
                 row.Cells[gridAlcoholLevelOrder].Format.Alignment = ParagraphAlignment.Left;
-                row.Cells[gridAlcoholLevelOrder].VerticalAlignment = VerticalAlignment.Bottom;
+                row.Cells[gridAlcoholLevelOrder].VerticalAlignment = CellVerticalAlignment.Bottom;
 
                 row.Cells[gridTestResultOrder].AddParagraph((string) Application.Current.Resources["GridTestResultHeader"]);
                 row.Cells[gridTestResultOrder].Format.Font.Bold = false;
                 row.Cells[gridTestResultOrder].Format.Alignment = ParagraphAlignment.Left;
-                row.Cells[gridTestResultOrder].VerticalAlignment = VerticalAlignment.Bottom;
+                row.Cells[gridTestResultOrder].VerticalAlignment = CellVerticalAlignment.Bottom;
 
                 if (showInitiativeOrPassiveColumn)
                 {
@@ -733,42 +733,42 @@ namespace AlcoholTesterUploader.WPF.Views
                         .AddParagraph((string) Application.Current.Resources["GridTestResult_PassiveOrRejected_Header"]);
                     row.Cells[gridTestResultPassiveOrRejectedOrder].Format.Font.Bold = false;
                     row.Cells[gridTestResultPassiveOrRejectedOrder].Format.Alignment = ParagraphAlignment.Left;
-                    row.Cells[gridTestResultPassiveOrRejectedOrder].VerticalAlignment = VerticalAlignment.Bottom;
+                    row.Cells[gridTestResultPassiveOrRejectedOrder].VerticalAlignment = CellVerticalAlignment.Bottom;
                 }
 
 
                 row.Cells[gridUnitOrder].AddParagraph((string) Application.Current.Resources["GridUnitHeader"]);
                 row.Cells[gridUnitOrder].Format.Font.Bold = false;
                 row.Cells[gridUnitOrder].Format.Alignment = ParagraphAlignment.Left;
-                row.Cells[gridUnitOrder].VerticalAlignment = VerticalAlignment.Bottom;
+                row.Cells[gridUnitOrder].VerticalAlignment = CellVerticalAlignment.Bottom;
 
                 row.Cells[gridCarNumberOrder].AddParagraph((string) Application.Current.Resources["GridCarNumberHeader"]);
                 row.Cells[gridCarNumberOrder].Format.Font.Bold = false;
                 row.Cells[gridCarNumberOrder].Format.Alignment = ParagraphAlignment.Left;
-                row.Cells[gridCarNumberOrder].VerticalAlignment = VerticalAlignment.Bottom;
+                row.Cells[gridCarNumberOrder].VerticalAlignment = CellVerticalAlignment.Bottom;
 
                 row.Cells[gridDrivingLicenseNumberOrder]
                     .AddParagraph((string) Application.Current.Resources["GridDrivingLicenseNumberHeader"]);
                 row.Cells[gridDrivingLicenseNumberOrder].Format.Font.Bold = false;
                 row.Cells[gridDrivingLicenseNumberOrder].Format.Alignment = ParagraphAlignment.Left;
-                row.Cells[gridDrivingLicenseNumberOrder].VerticalAlignment = VerticalAlignment.Bottom;
+                row.Cells[gridDrivingLicenseNumberOrder].VerticalAlignment = CellVerticalAlignment.Bottom;
 
                 row.Cells[gridPolicOfDutyOrder].AddParagraph((string) Application.Current.Resources["GridPolicOfDutyHeader"]);
                 row.Cells[gridPolicOfDutyOrder].Format.Font.Bold = false;
                 row.Cells[gridPolicOfDutyOrder].Format.Alignment = ParagraphAlignment.Left;
-                row.Cells[gridPolicOfDutyOrder].VerticalAlignment = VerticalAlignment.Bottom;
+                row.Cells[gridPolicOfDutyOrder].VerticalAlignment = CellVerticalAlignment.Bottom;
 
                 if (StaticHelper.HasLongitudeAnLatitudeColumns(_vm.SelectedProtocolType))
                 {
                     row.Cells[gridLatitudeOrder].AddParagraph((string) Application.Current.Resources["GridLatitudeHeader"]);
                     row.Cells[gridLatitudeOrder].Format.Font.Bold = false;
                     row.Cells[gridLatitudeOrder].Format.Alignment = ParagraphAlignment.Left;
-                    row.Cells[gridLatitudeOrder].VerticalAlignment = VerticalAlignment.Bottom;
+                    row.Cells[gridLatitudeOrder].VerticalAlignment = CellVerticalAlignment.Bottom;
 
                     row.Cells[gridLongitudeOrder].AddParagraph((string) Application.Current.Resources["GridLongitudeHeader"]);
                     row.Cells[gridLongitudeOrder].Format.Font.Bold = false;
                     row.Cells[gridLongitudeOrder].Format.Alignment = ParagraphAlignment.Left;
-                    row.Cells[gridLongitudeOrder].VerticalAlignment = VerticalAlignment.Bottom;
+                    row.Cells[gridLongitudeOrder].VerticalAlignment = CellVerticalAlignment.Bottom;
                 }
 
                 var datas = _vm.TestDatas.ToList();
