@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using System.IO.Ports;
-using System.Linq;
 using AlcoholTestUploader.Core.Models;
 
 namespace AlcoholTesterUploader.WPF.ViewModels
@@ -12,16 +10,9 @@ namespace AlcoholTesterUploader.WPF.ViewModels
         /// </summary>
         public List<KeyValuePair<string, ProtocolType>> ProtocolTypes { get; } = EnumHelper.GetProtocolTypeNameValues();
 
-        /// <summary>
-        /// Brings the port list up to date; a port that is still there stays selected.
-        /// </summary>
         public void RefreshAvliableComPorts()
         {
-            var portNames = SerialPort.GetPortNames();
-            foreach (var removed in AvliableComPorts.Except(portNames).ToList())
-                AvliableComPorts.Remove(removed);
-            foreach (var added in portNames.Except(AvliableComPorts).ToList())
-                AvliableComPorts.Add(added);
+            ComPortNames.Refresh(AvliableComPorts);
         }
     }
 }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
-using System.IO.Ports;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
@@ -99,16 +98,9 @@ namespace AlcoholTesterUploader.WPF.ViewModels
             _dispatcher.BeginInvoke(action);
         }
 
-        /// <summary>
-        /// Brings the port list up to date; a port that is still there stays selected.
-        /// </summary>
         public void RefreshAvliableComPorts()
         {
-            var portNames = SerialPort.GetPortNames();
-            foreach (var removed in AvliableComPorts.Except(portNames).ToList())
-                AvliableComPorts.Remove(removed);
-            foreach (var added in portNames.Except(AvliableComPorts).ToList())
-                AvliableComPorts.Add(added);
+            ComPortNames.Refresh(AvliableComPorts);
         }
 
         /// <summary>
