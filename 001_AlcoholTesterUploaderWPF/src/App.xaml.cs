@@ -20,7 +20,7 @@ namespace AlcoholTesterUploader.WPF
     /// </summary>
     public partial class App : Application
     {
-        public const string AdminPassword = "ADMIN_PASSWORD_PLACEHOLDER";
+        public static string AdminPassword => ConfigurationManager.AppSettings["AdminPassword"];
 
         public const string UserDefaultPasswrod = "888888";
 

@@ -1,3 +1,4 @@
+using System.Configuration;
 using AlcoholTestUploader.Core.Interfaces;
 
 namespace AlcoholTestUploader.Application
@@ -6,9 +7,9 @@ namespace AlcoholTestUploader.Application
     {
         public bool? CheckLogin(string password)
         {
-            // Compares to a fixed literal and never returns null, even though the return type
-            // allows it.
-            return password == "admin";
+            // Compares to the LoginPassword setting of the program's configuration and never
+            // returns null, even though the return type allows it.
+            return password == ConfigurationManager.AppSettings["LoginPassword"];
         }
     }
 }

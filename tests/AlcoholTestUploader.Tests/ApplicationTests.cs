@@ -26,7 +26,9 @@ namespace AlcoholTestUploader.Tests
         {
             var usersManager = new UsersManager();
 
-            Assert.True(usersManager.CheckLogin("admin"));
+            // The password is the LoginPassword setting (654321 in this project's App.config).
+            Assert.True(usersManager.CheckLogin("654321"));
+            Assert.False(usersManager.CheckLogin("admin"));
             Assert.False(usersManager.CheckLogin("888888"));
         }
     }
