@@ -29,10 +29,9 @@ namespace AlcoholTestUploader.Tests
             Assert.Equal(new[] { ProtocolType.Model5, ProtocolType.Model6 }, models.Where(item => item.IsIndiaColumn()).ToArray());
             Assert.Equal(new[] { ProtocolType.Model1, ProtocolType.Model4, ProtocolType.Model6 }, models.Where(item => item.SupportConnectReturnTotalCount()).ToArray());
 
-            // Model3 is the flags Model1 | Model2, so it supports both of them and itself only.
+            // Model3's value is Model1 | Model2, yet a Model3 tester supports Model3 alone.
             var attribute = new SupportedProtocolTypeAttribute(ProtocolType.Model3);
-            Assert.Equal(new[] { ProtocolType.Model1, ProtocolType.Model2, ProtocolType.Model3 }, models.Where(attribute.Support).ToArray());
-            Assert.True(attribute.Support(0));
+            Assert.Equal(new[] { ProtocolType.Model3 }, models.Where(attribute.Support).ToArray());
         }
 
         [Fact]

@@ -72,17 +72,21 @@ namespace AlcoholTestUploader.Core.Models
                 if (fileInfo.Exists && fileInfo.Length > 0)
                 {
                     // FileShare.ReadWrite lets the file be opened while another writer still has
-                    // it open.
-                    var fileStream = new FileStream(fileName, FileMode.Open, FileAccess.Read,FileShare.ReadWrite);
-                    fileStream.Seek(0, SeekOrigin.Begin);
-                    BitmapImage imageSource = new BitmapImage();
-                    imageSource.BeginInit();
-                    imageSource.StreamSource = fileStream;
-                    // The image is decoded as a 25×25 thumbnail.
-                    imageSource.DecodePixelWidth = 25;
-                    imageSource.DecodePixelHeight = 25;
-                    imageSource.EndInit();
-                    image.Source = imageSource;
+                    // it open. OnLoad decodes the whole image in EndInit, so the stream is closed
+                    // right after.
+                    using (var fileStream = new FileStream(fileName, FileMode.Open, FileAccess.Read,FileShare.ReadWrite))
+                    {
+                        fileStream.Seek(0, SeekOrigin.Begin);
+                        BitmapImage imageSource = new BitmapImage();
+                        imageSource.BeginInit();
+                        imageSource.CacheOption = BitmapCacheOption.OnLoad;
+                        imageSource.StreamSource = fileStream;
+                        // The image is decoded as a 25×25 thumbnail.
+                        imageSource.DecodePixelWidth = 25;
+                        imageSource.DecodePixelHeight = 25;
+                        imageSource.EndInit();
+                        image.Source = imageSource;
+                    }
                 }
             }
             catch (Exception)

@@ -15,12 +15,12 @@ namespace AlcoholTestUploader.Core.Models
         public ProtocolType SupportedProtocolTypes { get; set; }
 
         /// <summary>
-        /// Returns true only when every bit set in protocol is also set in SupportedProtocolTypes.
-        /// A protocol value of zero always matches.
+        /// Returns true only when protocol is SupportedProtocolTypes. The model values are not
+        /// single bits (Model3 is 1 | 2), so they are compared whole, not bit by bit.
         /// </summary>
         public bool Support(ProtocolType protocol)
         {
-            if ((protocol & SupportedProtocolTypes) == protocol)
+            if (protocol == SupportedProtocolTypes)
                 return true;
             return false;
         }
