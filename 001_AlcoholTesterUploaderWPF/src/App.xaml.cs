@@ -65,9 +65,11 @@ namespace AlcoholTesterUploader.WPF
             var resourcesFileName = "Resources/Language.xaml";
             var resourcesFileName2 = "Resources/Setting.xaml";
 
+            using (var resourceStream = File.OpenRead(resourcesFileName))
+            using (var resourceStream2 = File.OpenRead(resourcesFileName2))
             {
-                var  resourceDictionary = (ResourceDictionary)XamlReader.Load(File.OpenRead(resourcesFileName));
-                var resourceDictionary2 = (ResourceDictionary)XamlReader.Load(File.OpenRead(resourcesFileName2));
+                var  resourceDictionary = (ResourceDictionary)XamlReader.Load(resourceStream);
+                var resourceDictionary2 = (ResourceDictionary)XamlReader.Load(resourceStream2);
 
                 Resources.MergedDictionaries.Add(resourceDictionary);
                 Resources.MergedDictionaries.Add(resourceDictionary2);

@@ -218,6 +218,12 @@ namespace AlcoholTesterUploader.WPF.ViewModels
                         (string)Application.Current.Resources["NotSupportSetBlueToothMasterMode"]);
 
                 }
+                catch (Exception)
+                {
+                    await _dialogCoordinator.ShowMessageAsync(this,
+                        (string)Application.Current.Resources["OperationFaild"],
+                        (string)Application.Current.Resources["OperationFaild"]);
+                }
 
                 HideProcess();
             });
@@ -326,7 +332,13 @@ namespace AlcoholTesterUploader.WPF.ViewModels
                     OnPropertyChanged(nameof(IsLoading));
                     HideProcess();
                 }
-                // Runs after a full load and after a ConnectMessageException. The early returns
+                catch (Exception)
+                {
+                    _dialogCoordinator.ShowMessageAsync(this,
+                        (string)Application.Current.Resources["OperationFaild"],
+                        (string)Application.Current.Resources["OperationFaild"]);
+                }
+                // Runs after a full load and after any exception of a read. The early returns
                 // above call HideProcess themselves.
                 HideProcess();
             });
