@@ -16,7 +16,7 @@ namespace AlcoholTestUploader.Core.Models
         /// </summary>
         public static List<KeyValuePair<string, ProtocolType>> GetProtocolTypeNameValues()
         {
-            var nameValues = Enum.GetValues(typeof(ProtocolType)).OfType<ProtocolType>().Where(item =>
+            return Enum.GetValues(typeof(ProtocolType)).OfType<ProtocolType>().Where(item =>
                                                                                   {
                                                                                       switch (item)
                                                                                       {
@@ -35,9 +35,7 @@ namespace AlcoholTestUploader.Core.Models
                                                                                           default:
                                                                                               return false;
                                                                                       }
-                                                                                  }).Select(item => new KeyValuePair<string, ProtocolType>(((string) Application.Current.Resources[((Enum) item).GetEnumDescription()]) ?? "[" + ((Enum) item).GetEnumDescription() + "]", item)).ToList();
-
-            return nameValues;
+                                                                                  }).Select(item => new KeyValuePair<string, ProtocolType>(((string) Application.Current.Resources[item.GetEnumDescription()]) ?? "[" + item.GetEnumDescription() + "]", item)).ToList();
         }
 
         /// <summary>
@@ -54,8 +52,7 @@ namespace AlcoholTestUploader.Core.Models
                 var item = dictionary[key];
                 if (item is bool)
                 {
-                    var value = (bool) item;
-                    return value;
+                    return (bool) item;
                 }
             }
             return false;
@@ -76,8 +73,7 @@ namespace AlcoholTestUploader.Core.Models
                 var item = dictionary[key];
                 if (item is string)
                 {
-                    var value = (string)item;
-                    return value;
+                    return (string)item;
                 }
             }
             return string.Empty;

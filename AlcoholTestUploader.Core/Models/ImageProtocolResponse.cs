@@ -28,7 +28,7 @@ namespace AlcoholTestUploader.Core.Models
                     ImageBlockBytes = binaryReader.ReadBytes(AvliableImageBlockCount);
                     // This skips the unused padding so the remaining count and LRC are read at
                     // their fixed offsets. For example, an available count of 300 skips 724 bytes.
-                    binaryReader.ReadBytes(ImagePiecePayloadByteCount - (int)AvliableImageBlockCount);
+                    binaryReader.ReadBytes(ImagePiecePayloadByteCount - AvliableImageBlockCount);
                     ImageBlockCountRemains = binaryReader.ReadInt16();
                     Crc = binaryReader.ReadByte();
 

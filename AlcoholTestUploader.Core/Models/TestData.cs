@@ -69,10 +69,9 @@ namespace AlcoholTestUploader.Core.Models
         {
             get
             {
-                var enumType = this.Unit;
                 // This looks up the resource key "UnitType_{Unit}". For example, Mgl looks up
                 // "UnitType_Mgl". If the key is missing, the result is null.
-                return (string)Application.Current.Resources[string.Format("UnitType_{0}", enumType)];
+                return (string)Application.Current.Resources[string.Format("UnitType_{0}", this.Unit)];
             }
         }
 
