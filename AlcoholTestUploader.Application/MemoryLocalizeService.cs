@@ -15,9 +15,8 @@ namespace AlcoholTestUploader.Application
 
         public string GetLocalizeString(string sourceString)
         {
-            var cultureInfoName = System.Threading.Thread.CurrentThread.CurrentCulture.Name;
             // Lookup always uses en-US, whatever the thread culture.
-            cultureInfoName = "en-US";
+            var cultureInfoName = "en-US";
             // If a key was added twice, the earlier entry wins.
             var result = _localizedStrings.FirstOrDefault(item => item.CultureInfoString == cultureInfoName && item.Name == sourceString);
             if (result == null || result.Value == null)
@@ -29,9 +28,9 @@ namespace AlcoholTestUploader.Application
         /// <summary>
         /// Appends without checking for duplicates; entries added here apply to later lookups.
         /// </summary>
-        public void AddRange(List<LocalizedString> licalizes)
+        public void AddRange(List<LocalizedString> localizedStrings)
         {
-            _localizedStrings.AddRange(licalizes);
+            _localizedStrings.AddRange(localizedStrings);
         }
     }
 }
