@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Windows;
 using AlcoholTestUploader.Application;
+using AlcoholTestUploader.Core;
 using Calroren.Common;
 using System.Globalization;
 using System.Threading;
@@ -62,20 +63,20 @@ namespace AlcoholTesterUploader.WPF
            
 
             #region 设置语言包
-            var resourcesFileName = "Resources/Language.xaml";
-            var resourcesFileName2 = "Resources/Setting.xaml";
+            var languageFileName = "Resources/Language.xaml";
+            var settingFileName = "Resources/Setting.xaml";
 
-            using (var resourceStream = File.OpenRead(resourcesFileName))
-            using (var resourceStream2 = File.OpenRead(resourcesFileName2))
+            using (var languageStream = File.OpenRead(languageFileName))
+            using (var settingStream = File.OpenRead(settingFileName))
             {
-                var  resourceDictionary = (ResourceDictionary)XamlReader.Load(resourceStream);
-                var resourceDictionary2 = (ResourceDictionary)XamlReader.Load(resourceStream2);
+                var languageDictionary = (ResourceDictionary)XamlReader.Load(languageStream);
+                var settingDictionary = (ResourceDictionary)XamlReader.Load(settingStream);
 
-                Resources.MergedDictionaries.Add(resourceDictionary);
-                Resources.MergedDictionaries.Add(resourceDictionary2);
+                Resources.MergedDictionaries.Add(languageDictionary);
+                Resources.MergedDictionaries.Add(settingDictionary);
                 // If the language file has no LanguageName entry, the culture falls back to zh-CN.
-                this.ChangeCulture(resourceDictionary.Contains("LanguageName")
-                    ? resourceDictionary["LanguageName"].ToString()
+                this.ChangeCulture(languageDictionary.Contains("LanguageName")
+                    ? languageDictionary["LanguageName"].ToString()
                     : "zh-CN");
             }
             #endregion
@@ -87,8 +88,8 @@ namespace AlcoholTesterUploader.WPF
 
 
             #region 初始化参数文件夹
-            var _currentUserPath=System.Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments);
-            var dataPath = _currentUserPath + $"\\{"AlcoholTesterUploaderDataFolder"}";
+            var currentUserPath=System.Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments);
+            var dataPath = currentUserPath + $"\\{ConstStrings.DataDirectoryFolderName}";
             if (!Directory.Exists(dataPath))
             {
                 Directory.CreateDirectory(dataPath);
