@@ -191,14 +191,13 @@ namespace AlcoholTesterUploader.WPF
                                                string.Format(
                                                              (string)Application.Current.Resources[
                                                                                  "ResetUserPasswordQuestionContent"],
-                                                             "888888"),
+                                                             App.UserDefaultPasswrod),
                                                MessageDialogStyle.AffirmativeAndNegative);
             // A Negative answer, or any other result, leaves the stored password unchanged.
             if (result == MessageDialogResult.Affirmative)
             {
-                // This literal must stay equal to the one shown in the confirmation above, or the
-                // user is told a different password than the one stored.
-                App.UserPasswordOnSetting = "888888";
+                // The same default password as shown in the confirmation above is stored.
+                App.UserPasswordOnSetting = App.UserDefaultPasswrod;
                 // The same resource is used for both the title and the body of the success dialog.
                 await DialogManager.ShowMessageAsync(this,
                                                      (string)Application.Current.Resources["ResetUserPasswordSuccess"],
