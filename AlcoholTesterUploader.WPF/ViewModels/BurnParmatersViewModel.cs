@@ -211,7 +211,7 @@ namespace AlcoholTesterUploader.WPF.ViewModels
                 {
                     _deviceManager.SetBlueToothRole(SelectedProtocol.Value, SelectedComPort);
                 }
-                catch (InvalidOperationException exception)
+                catch (InvalidOperationException)
                 {
                     await _dialogCoordinator.ShowMessageAsync(this,
                         (string)Application.Current.Resources["InvalidOperation"],
@@ -249,7 +249,7 @@ namespace AlcoholTesterUploader.WPF.ViewModels
                         // not read and keep whatever they held before.
                         this.SerialNumber = _deviceManager.GetSerialNumber(SelectedComPort);
                     }
-                    catch (NoCommandException exception)
+                    catch (NoCommandException)
                     {
                         HideProcess();
                         return;
@@ -266,7 +266,7 @@ namespace AlcoholTesterUploader.WPF.ViewModels
                         {
                             this.ServerIp = _deviceManager.GetIpAddress(SelectedComPort);
                         }
-                        catch (NoCommandException exception)
+                        catch (NoCommandException)
                         {
                             HideProcess();
                             return;
@@ -282,7 +282,7 @@ namespace AlcoholTesterUploader.WPF.ViewModels
                         {
                             this.ServerPort = _deviceManager.GetIpPort(SelectedComPort);
                         }
-                        catch (NoCommandException exception)
+                        catch (NoCommandException)
                         {
                             HideProcess();
                             return;
@@ -298,7 +298,7 @@ namespace AlcoholTesterUploader.WPF.ViewModels
                         {
                             this.DeviceTime = _deviceManager.GetTime(SelectedComPort);
                         }
-                        catch (NoCommandException exception)
+                        catch (NoCommandException)
                         {
                             HideProcess();
                             return;
@@ -314,7 +314,7 @@ namespace AlcoholTesterUploader.WPF.ViewModels
                         {
                             this.DeviceCalTime = _deviceManager.GetCalDate(SelectedComPort);
                         }
-                        catch (NoCommandException exception)
+                        catch (NoCommandException)
                         {
                             HideProcess();
                             return;
@@ -470,7 +470,7 @@ namespace AlcoholTesterUploader.WPF.ViewModels
             {
                 ShowProcess((string)Application.Current.Resources["SetParamters"],
                     (string)Application.Current.Resources["SetParamtersSerialNumber"]);
-                int number = 12;
+                int serialNumberLength = 12;
                 // A blank serial number shows the invalid-parameter dialog and sends nothing to
                 // the device.
                 if (SerialNumber.IsNullOrWhiteSpace())
@@ -486,14 +486,14 @@ namespace AlcoholTesterUploader.WPF.ViewModels
                     // eight trailing spaces. Truncate is then called with the same width of 12,
                     // and the result is written back to SerialNumber so the screen shows what is
                     // sent.
-                    this.SerialNumber = SerialNumber.PadRight(number);
-                    this.SerialNumber = StringExtensions.Truncate(SerialNumber, number);
+                    this.SerialNumber = SerialNumber.PadRight(serialNumberLength);
+                    this.SerialNumber = StringExtensions.Truncate(SerialNumber, serialNumberLength);
                     OnPropertyChanged(nameof(SerialNumber));
                     try
                     {
                         _deviceManager.SetSerialNumber(this.SelectedProtocol.Value, SelectedComPort, SerialNumber);
                     }
-                    catch (Exception exception)
+                    catch (Exception)
                     {
                         await _dialogCoordinator.ShowMessageAsync(this,
                             (string)Application.Current.Resources["OperationFaild"],
@@ -525,7 +525,7 @@ namespace AlcoholTesterUploader.WPF.ViewModels
                         OnPropertyChanged(nameof(ServerIp));
                         _deviceManager.SetIpAddress(this.SelectedProtocol.Value, SelectedComPort, ServerIp);
                     }
-                    catch (Exception exception)
+                    catch (Exception)
                     {
                         await _dialogCoordinator.ShowMessageAsync(this, (string)Application.Current.Resources["OperationFaild"],
                             (string)Application.Current.Resources["OperationFaild"]);
@@ -563,7 +563,7 @@ namespace AlcoholTesterUploader.WPF.ViewModels
                        
                         _deviceManager.SetIpPort(this.SelectedProtocol.Value, SelectedComPort, int.Parse(ServerPort));
                     }
-                    catch (Exception exception)
+                    catch (Exception)
                     {
                         await _dialogCoordinator.ShowMessageAsync(this, 
                             (string)Application.Current.Resources["OperationFaild"],
@@ -598,7 +598,7 @@ namespace AlcoholTesterUploader.WPF.ViewModels
                     // device manager.
                     _deviceManager.SetTime(this.SelectedProtocol.Value, SelectedComPort);
                 }
-                catch (Exception exception)
+                catch (Exception)
                 {
                     await _dialogCoordinator.ShowMessageAsync(this,
                         (string)Application.Current.Resources["OperationFaild"],
