@@ -140,7 +140,7 @@ namespace AlcoholTesterUploader.WPF.Views
 
             var hssfworkbook = new HSSFWorkbook();
 
-            var sheet1 = hssfworkbook.CreateSheet("Sheet1");
+            var sheet = hssfworkbook.CreateSheet("Sheet1");
 
             int rowIndex = 0;
 
@@ -150,98 +150,98 @@ namespace AlcoholTesterUploader.WPF.Views
             var showInitiativeOrPassiveColumn = Application.Current.Resources["GridTestResult_InitiativeOrPassiveColumn_Visibility"] is Visibility &&
                                       (Visibility) Application.Current.Resources["GridTestResult_InitiativeOrPassiveColumn_Visibility"] == Visibility.Visible;
 
-            var row1 = sheet1.CreateRow(rowIndex);
+            var headerRow = sheet.CreateRow(rowIndex);
             //header
-            var deviceNumberOrder1 = ((int?)Application.Current.Resources["GridDeviceNumberOrder"] ?? 0) - 1;
+            var deviceNumberOrder = ((int?)Application.Current.Resources["GridDeviceNumberOrder"] ?? 0) - 1;
             // A missing order resource becomes 0, then -1 after the subtraction, and -1 is the
             // marker every write below tests to skip the column.
-            var gridDataIdOrder1 = ((int?)Application.Current.Resources["GridDataIdOrder"] ?? 0) - 1;
-            var gridTestTimeOrder1 = ((int?)Application.Current.Resources["GridTestTimeOrder"] ?? 0) - 1;
-            var gridTemperatureOrder1 = ((int?)Application.Current.Resources["GridTemperatureOrder"] ?? 0) - 1;
-            var gridAlcoholLevelOrder1 = ((int?)Application.Current.Resources["GridAlcoholLevelOrder"] ?? 0) - 1;
-            var gridTestResultOrder1 = ((int?)Application.Current.Resources["GridTestResultOrder"] ?? 0) - 1;
-            var gridTestResultPassiveOrRejectedOrder1 = ((int?)Application.Current.Resources["GridTestResult_PassiveOrRejected_Order"] ?? 0) - 1;
+            var gridDataIdOrder = ((int?)Application.Current.Resources["GridDataIdOrder"] ?? 0) - 1;
+            var gridTestTimeOrder = ((int?)Application.Current.Resources["GridTestTimeOrder"] ?? 0) - 1;
+            var gridTemperatureOrder = ((int?)Application.Current.Resources["GridTemperatureOrder"] ?? 0) - 1;
+            var gridAlcoholLevelOrder = ((int?)Application.Current.Resources["GridAlcoholLevelOrder"] ?? 0) - 1;
+            var gridTestResultOrder = ((int?)Application.Current.Resources["GridTestResultOrder"] ?? 0) - 1;
+            var gridTestResultPassiveOrRejectedOrder = ((int?)Application.Current.Resources["GridTestResult_PassiveOrRejected_Order"] ?? 0) - 1;
             // Columns placed after the passive/rejected column subtract 2 instead of 1 when that
             // column is hidden, which closes its gap. For example, GridCarNumberOrder 9 gives
             // export column 8 when it is shown and 7 when it is hidden. A missing resource yields
             // null minus anything, which is null, so the result is -1 and the column is skipped.
-            var gridCarNumberOrder1 = ((int?)Application.Current.Resources["GridCarNumberOrder"] -
+            var gridCarNumberOrder = ((int?)Application.Current.Resources["GridCarNumberOrder"] -
                                        (showInitiativeOrPassiveColumn ? 1 : 2)) ?? -1;
-            var gridUnitOrder1 = ((int?)Application.Current.Resources["GridUnitOrder"] -
+            var gridUnitOrder = ((int?)Application.Current.Resources["GridUnitOrder"] -
                                   (showInitiativeOrPassiveColumn ? 1 : 2)) ?? -1;
-            var gridDrivingLicenseNumberOrder1 =
+            var gridDrivingLicenseNumberOrder =
                 ((int?)Application.Current.Resources["GridDrivingLicenseNumberOrder"] -
                  (showInitiativeOrPassiveColumn ? 1 : 2)) ?? -1;
-            var gridPolicOfDutyOrder1 = ((int?)Application.Current.Resources["GridPolicOfDutyOrder"] -
+            var gridPolicOfDutyOrder = ((int?)Application.Current.Resources["GridPolicOfDutyOrder"] -
                                          (showInitiativeOrPassiveColumn ? 1 : 2)) ?? -1;
-            var gridLatitudeOrder1 = ((int?)Application.Current.Resources["GridLatitudeOrder"] -
+            var gridLatitudeOrder = ((int?)Application.Current.Resources["GridLatitudeOrder"] -
                                       (showInitiativeOrPassiveColumn ? 1 : 2)) ?? -1;
-            var gridLongitudeOrder1 = ((int?)Application.Current.Resources["GridLongitudeOrder"] -
+            var gridLongitudeOrder = ((int?)Application.Current.Resources["GridLongitudeOrder"] -
                                        (showInitiativeOrPassiveColumn ? 1 : 2)) ?? -1;
-            var gridImageOrder1 = ((int?)Application.Current.Resources["GridImageOrder"] -
+            var gridImageOrder = ((int?)Application.Current.Resources["GridImageOrder"] -
                                    (showInitiativeOrPassiveColumn ? 1 : 2)) ?? -1;
 
 
-            if (deviceNumberOrder1 != -1)
+            if (deviceNumberOrder != -1)
             {
-                row1.CreateCell(deviceNumberOrder1).SetCellValue((string) Application.Current.Resources["GridDeviceNumberHeader"]);
+                headerRow.CreateCell(deviceNumberOrder).SetCellValue((string) Application.Current.Resources["GridDeviceNumberHeader"]);
             }
 
-            if (gridDataIdOrder1 != -1)
+            if (gridDataIdOrder != -1)
             {
-                row1.CreateCell(gridDataIdOrder1).SetCellValue((string) Application.Current.Resources["GridDataIdHeader"]);
+                headerRow.CreateCell(gridDataIdOrder).SetCellValue((string) Application.Current.Resources["GridDataIdHeader"]);
             }
 
-            if (gridTestTimeOrder1 != -1)
+            if (gridTestTimeOrder != -1)
             {
-                row1.CreateCell(gridTestTimeOrder1)
+                headerRow.CreateCell(gridTestTimeOrder)
                     .SetCellValue((string) Application.Current.Resources["GridTestTimeHeader"]);
             }
 
-            if (gridTemperatureOrder1 != -1)
+            if (gridTemperatureOrder != -1)
             {
-                row1.CreateCell(gridTemperatureOrder1)
+                headerRow.CreateCell(gridTemperatureOrder)
                     .SetCellValue((string) Application.Current.Resources["GridTemperatureHeader"]);
             }
 
-            if (gridAlcoholLevelOrder1 != -1)
+            if (gridAlcoholLevelOrder != -1)
             {
-                row1.CreateCell(gridAlcoholLevelOrder1)
+                headerRow.CreateCell(gridAlcoholLevelOrder)
                     .SetCellValue((string) Application.Current.Resources["GridAlcoholLevelHeader"]);
             }
 
-            if (gridTestResultOrder1 != -1)
+            if (gridTestResultOrder != -1)
             {
-                row1.CreateCell(gridTestResultOrder1).SetCellValue((string) Application.Current.Resources["GridTestResultHeader"]);
+                headerRow.CreateCell(gridTestResultOrder).SetCellValue((string) Application.Current.Resources["GridTestResultHeader"]);
             }
 
             // When the passive/rejected column is hidden, no cell is written at its index, and the
             // later columns take its place through the subtraction above.
-            if (showInitiativeOrPassiveColumn && gridTestResultPassiveOrRejectedOrder1 != -1)
+            if (showInitiativeOrPassiveColumn && gridTestResultPassiveOrRejectedOrder != -1)
             {
-                row1.CreateCell(gridTestResultPassiveOrRejectedOrder1).SetCellValue((string) Application.Current.Resources["GridTestResult_PassiveOrRejected_Header"]);
+                headerRow.CreateCell(gridTestResultPassiveOrRejectedOrder).SetCellValue((string) Application.Current.Resources["GridTestResult_PassiveOrRejected_Header"]);
             }
 
 
-            if (gridUnitOrder1 != -1)
+            if (gridUnitOrder != -1)
             {
-                row1.CreateCell(gridUnitOrder1).SetCellValue((string) Application.Current.Resources["GridUnitHeader"]);
+                headerRow.CreateCell(gridUnitOrder).SetCellValue((string) Application.Current.Resources["GridUnitHeader"]);
             }
 
-            if (gridCarNumberOrder1 != -1)
+            if (gridCarNumberOrder != -1)
             {
-                row1.CreateCell(gridCarNumberOrder1).SetCellValue((string) Application.Current.Resources["GridCarNumberHeader"]);
+                headerRow.CreateCell(gridCarNumberOrder).SetCellValue((string) Application.Current.Resources["GridCarNumberHeader"]);
             }
 
-            if (gridDrivingLicenseNumberOrder1 != -1)
+            if (gridDrivingLicenseNumberOrder != -1)
             {
-                row1.CreateCell(gridDrivingLicenseNumberOrder1)
+                headerRow.CreateCell(gridDrivingLicenseNumberOrder)
                     .SetCellValue((string) Application.Current.Resources["GridDrivingLicenseNumberHeader"]);
             }
 
-            if (gridPolicOfDutyOrder1 != -1)
+            if (gridPolicOfDutyOrder != -1)
             {
-                row1.CreateCell(gridPolicOfDutyOrder1)
+                headerRow.CreateCell(gridPolicOfDutyOrder)
                     .SetCellValue((string) Application.Current.Resources["GridPolicOfDutyHeader"]);
             }
 
@@ -249,14 +249,14 @@ namespace AlcoholTesterUploader.WPF.Views
             // those grid columns. Their positions still come from the order resources.
             if (StaticHelper.HasLongitudeAnLatitudeColumns(_vm.SelectedProtocolType))
             {
-                if (gridLatitudeOrder1 != -1)
+                if (gridLatitudeOrder != -1)
                 {
-                    row1.CreateCell(gridLatitudeOrder1).SetCellValue((string) Application.Current.Resources["GridLatitudeHeader"]);
+                    headerRow.CreateCell(gridLatitudeOrder).SetCellValue((string) Application.Current.Resources["GridLatitudeHeader"]);
                 }
 
-                if (gridLongitudeOrder1 != -1)
+                if (gridLongitudeOrder != -1)
                 {
-                    row1.CreateCell(gridLongitudeOrder1).SetCellValue((string) Application.Current.Resources["GridLongitudeHeader"]);
+                    headerRow.CreateCell(gridLongitudeOrder).SetCellValue((string) Application.Current.Resources["GridLongitudeHeader"]);
                 }
 
                 // The image header is written only for Model4, and only inside the
@@ -264,9 +264,9 @@ namespace AlcoholTesterUploader.WPF.Views
                 // the PDF never has one.
                 if (_vm.SelectedProtocolType == ProtocolType.Model4)
                 {
-                    if (gridImageOrder1 != -1)
+                    if (gridImageOrder != -1)
                     {
-                        row1.CreateCell(gridImageOrder1).SetCellValue((string) Application.Current.Resources["GridImageHeader"]);
+                        headerRow.CreateCell(gridImageOrder).SetCellValue((string) Application.Current.Resources["GridImageHeader"]);
                     }
                 }
             }
@@ -276,83 +276,83 @@ namespace AlcoholTesterUploader.WPF.Views
 
             foreach (var item in datas)
             {
-                var row = sheet1.CreateRow(rowIndex);
+                var row = sheet.CreateRow(rowIndex);
 
                 //data row
-                if (deviceNumberOrder1 != -1)
+                if (deviceNumberOrder != -1)
                 {
-                    row.CreateCell(deviceNumberOrder1).SetCellValue(item.DeviceNumber);
+                    row.CreateCell(deviceNumberOrder).SetCellValue(item.DeviceNumber);
                 }
 
-                if (gridDataIdOrder1 != -1)
+                if (gridDataIdOrder != -1)
                 {
-                    row.CreateCell(gridDataIdOrder1).SetCellValue(item.DeviceDataId);
+                    row.CreateCell(gridDataIdOrder).SetCellValue(item.DeviceDataId);
                 }
 
-                if (gridTestTimeOrder1 != -1)
+                if (gridTestTimeOrder != -1)
                 {
-                    row.CreateCell(gridTestTimeOrder1).SetCellValue(item.TestTime);
+                    row.CreateCell(gridTestTimeOrder).SetCellValue(item.TestTime);
                 }
 
-                if (gridTemperatureOrder1 != -1)
+                if (gridTemperatureOrder != -1)
                 {
-                    row.CreateCell(gridTemperatureOrder1).SetCellValue(item.TemperatureDisplay);
+                    row.CreateCell(gridTemperatureOrder).SetCellValue(item.TemperatureDisplay);
                 }
 
-                if (gridAlcoholLevelOrder1 != -1)
+                if (gridAlcoholLevelOrder != -1)
                 {
-                    row.CreateCell(gridAlcoholLevelOrder1).SetCellValue(item.AlcoholLevel);
+                    row.CreateCell(gridAlcoholLevelOrder).SetCellValue(item.AlcoholLevel);
                 }
 
                 // The same converters as the grid columns are used, so the file shows the same
                 // text as the screen. A null conversion leaves the cell empty.
                 var testResultStr = testResultConvert.Convert(item.TestResult, typeof(string), null, null) as string;
 
-                if (testResultStr != null && gridTestResultOrder1 != -1)
+                if (testResultStr != null && gridTestResultOrder != -1)
                 {
-                    row.CreateCell(gridTestResultOrder1).SetCellValue(testResultStr);
+                    row.CreateCell(gridTestResultOrder).SetCellValue(testResultStr);
                 }
 
                 if (showInitiativeOrPassiveColumn)
                 {
                     var iPMode = iPModeConvert.Convert(item.TestResult, typeof(string), null, null) as string;
 
-                    if (iPMode != null && gridTestResultPassiveOrRejectedOrder1 != -1)
+                    if (iPMode != null && gridTestResultPassiveOrRejectedOrder != -1)
                     {
-                        row.CreateCell(gridTestResultPassiveOrRejectedOrder1).SetCellValue(iPMode);
+                        row.CreateCell(gridTestResultPassiveOrRejectedOrder).SetCellValue(iPMode);
                     }
                 }
 
-                if (gridUnitOrder1 != -1)
+                if (gridUnitOrder != -1)
                 {
-                    row.CreateCell(gridUnitOrder1).SetCellValue(item.UnitDisplay);
+                    row.CreateCell(gridUnitOrder).SetCellValue(item.UnitDisplay);
                 }
 
-                if (gridCarNumberOrder1 != -1)
+                if (gridCarNumberOrder != -1)
                 {
-                    row.CreateCell(gridCarNumberOrder1).SetCellValue(item.CarNumber);
+                    row.CreateCell(gridCarNumberOrder).SetCellValue(item.CarNumber);
                 }
 
-                if(gridDrivingLicenseNumberOrder1 != -1)
+                if(gridDrivingLicenseNumberOrder != -1)
                 {
-                    row.CreateCell(gridDrivingLicenseNumberOrder1).SetCellValue(item.DrivingLicenseNumber);
+                    row.CreateCell(gridDrivingLicenseNumberOrder).SetCellValue(item.DrivingLicenseNumber);
                 }
 
-                if (gridPolicOfDutyOrder1 != -1)
+                if (gridPolicOfDutyOrder != -1)
                 {
-                    row.CreateCell(gridPolicOfDutyOrder1).SetCellValue(item.PolicOfDuty);
+                    row.CreateCell(gridPolicOfDutyOrder).SetCellValue(item.PolicOfDuty);
                 }
 
                 if (StaticHelper.HasLongitudeAnLatitudeColumns(_vm.SelectedProtocolType))
                 {
-                    if (gridLatitudeOrder1 != -1)
+                    if (gridLatitudeOrder != -1)
                     {
-                        row.CreateCell(gridLatitudeOrder1).SetCellValue(item.Latitude);
+                        row.CreateCell(gridLatitudeOrder).SetCellValue(item.Latitude);
                     }
 
-                    if (gridLongitudeOrder1 != -1)
+                    if (gridLongitudeOrder != -1)
                     {
-                        row.CreateCell(gridLongitudeOrder1).SetCellValue(item.Longitude);
+                        row.CreateCell(gridLongitudeOrder).SetCellValue(item.Longitude);
                     }
 
 
@@ -360,9 +360,9 @@ namespace AlcoholTesterUploader.WPF.Views
                     {
                         // Aggregate throws on an empty sequence, so Any() must come first. Several
                         // image names are joined with commas, e.g. "a.jpg,b.jpg".
-                        if (item.ImageUris.Any() && gridImageOrder1 != -1)
+                        if (item.ImageUris.Any() && gridImageOrder != -1)
                         {
-                            row.CreateCell(gridImageOrder1).SetCellValue(item.ImageUris.Aggregate((a, b) => a + ","+b));
+                            row.CreateCell(gridImageOrder).SetCellValue(item.ImageUris.Aggregate((a, b) => a + ","+b));
                         }
                     }
                 }
@@ -373,15 +373,15 @@ namespace AlcoholTesterUploader.WPF.Views
             // Widths are set by sheet position, whatever data the order resources put there. NPOI
             // measures them in 1/256 of a character, so 5500 is about 21 characters. Column 1
             // keeps the default width.
-            sheet1.SetColumnWidth(0, 5500);
-            sheet1.SetColumnWidth(2, 5500);
-            sheet1.SetColumnWidth(3, 5500);
-            sheet1.SetColumnWidth(4, 3500);
-            sheet1.SetColumnWidth(5, 3500);
-            sheet1.SetColumnWidth(6, 5500);
-            sheet1.SetColumnWidth(7, 5500);
-            sheet1.SetColumnWidth(8, 4500);
-            sheet1.SetColumnWidth(9, 5500);
+            sheet.SetColumnWidth(0, 5500);
+            sheet.SetColumnWidth(2, 5500);
+            sheet.SetColumnWidth(3, 5500);
+            sheet.SetColumnWidth(4, 3500);
+            sheet.SetColumnWidth(5, 3500);
+            sheet.SetColumnWidth(6, 5500);
+            sheet.SetColumnWidth(7, 5500);
+            sheet.SetColumnWidth(8, 4500);
+            sheet.SetColumnWidth(9, 5500);
 
             return hssfworkbook;
         }
@@ -392,7 +392,7 @@ namespace AlcoholTesterUploader.WPF.Views
         {
             // Same rule as the Excel handler: only the button named ExportSelectedToPdfButton
             // limits the export to ticked rows.
-            var exportSelectedMime = (sender as Button)?.Name == "ExportSelectedToPdfButton";
+            var onlySelected = (sender as Button)?.Name == "ExportSelectedToPdfButton";
 
             var saveFileDialog = new SaveFileDialog
             {
@@ -407,7 +407,7 @@ namespace AlcoholTesterUploader.WPF.Views
 
             if (!result.HasValue || !result.Value) return;
 
-            var document = CreateDocument(exportSelectedMime);
+            var document = CreateDocument(onlySelected);
 
             // The true argument makes the renderer embed Unicode text. The headers and fonts may
             // be Thai or Chinese.
@@ -496,8 +496,8 @@ namespace AlcoholTesterUploader.WPF.Views
         /// <summary>
         /// Creates the static document.
         /// </summary>
-        /// <param name="exportSelectedMime"></param>
-        Document CreateDocument(bool exportSelectedMime)
+        /// <param name="onlySelected"></param>
+        Document CreateDocument(bool onlySelected)
         {
             // Create a new MigraDoc document
             var document = new Document
@@ -525,7 +525,7 @@ namespace AlcoholTesterUploader.WPF.Views
 
             DefineStyles(document);
 
-            CreatePage(document, exportSelectedMime);
+            CreatePage(document, onlySelected);
 
             return document;
         }
@@ -571,7 +571,6 @@ namespace AlcoholTesterUploader.WPF.Views
         {
             PageSetup pageSetup = new PageSetup();
             pageSetup.PageFormat = PageFormat.A4;
-            var pageSize = PdfSharpCore.PageSizeConverter.ToSize(PdfSharpCore.PageSize.A4);
             return pageSetup;
         }
 
@@ -781,17 +780,17 @@ namespace AlcoholTesterUploader.WPF.Views
                 // Fill the cells with data (Cell.AddParagraph adds a paragraph to the cell and returns it)
                 foreach (var item in datas)
                 {
-                    var registrantRow = table.AddRow();
+                    var dataRow = table.AddRow();
 
-                    registrantRow.Cells[deviceNumberOrder].AddParagraph(item.DeviceNumber);
-                    registrantRow.Cells[gridDataIdOrder].AddParagraph(item.DeviceDataId.ToString());
-                    registrantRow.Cells[gridTestTimeOrder].AddParagraph(item.TestTime);
-                    registrantRow.Cells[gridTemperatureOrder].AddParagraph(item.TemperatureDisplay);
-                    registrantRow.Cells[gridAlcoholLevelOrder].AddParagraph(item.AlcoholLevel);
+                    dataRow.Cells[deviceNumberOrder].AddParagraph(item.DeviceNumber);
+                    dataRow.Cells[gridDataIdOrder].AddParagraph(item.DeviceDataId.ToString());
+                    dataRow.Cells[gridTestTimeOrder].AddParagraph(item.TestTime);
+                    dataRow.Cells[gridTemperatureOrder].AddParagraph(item.TemperatureDisplay);
+                    dataRow.Cells[gridAlcoholLevelOrder].AddParagraph(item.AlcoholLevel);
                     var testResultStr = testResultConvert.Convert(item.TestResult, typeof(string), null, null) as string;
                     if (testResultStr != null)
                     {
-                        registrantRow.Cells[gridTestResultOrder].AddParagraph(testResultStr);
+                        dataRow.Cells[gridTestResultOrder].AddParagraph(testResultStr);
                     }
 
                     // This is the only PDF write that checks its index against the number of cells
@@ -802,15 +801,15 @@ namespace AlcoholTesterUploader.WPF.Views
                         var iPMode = iPModeConvert.Convert(item.TestResult, typeof(string), null, null) as string;
                         if (iPMode != null)
                         {
-                            registrantRow.Cells[gridTestResultPassiveOrRejectedOrder].AddParagraph(iPMode);
+                            dataRow.Cells[gridTestResultPassiveOrRejectedOrder].AddParagraph(iPMode);
                         }
                     }
 
 
-                    registrantRow.Cells[gridUnitOrder].AddParagraph(item.UnitDisplay);
-                    registrantRow.Cells[gridCarNumberOrder].AddParagraph(item.CarNumber);
-                    registrantRow.Cells[gridDrivingLicenseNumberOrder].AddParagraph(item.DrivingLicenseNumber);
-                    registrantRow.Cells[gridPolicOfDutyOrder].AddParagraph(item.PolicOfDuty);
+                    dataRow.Cells[gridUnitOrder].AddParagraph(item.UnitDisplay);
+                    dataRow.Cells[gridCarNumberOrder].AddParagraph(item.CarNumber);
+                    dataRow.Cells[gridDrivingLicenseNumberOrder].AddParagraph(item.DrivingLicenseNumber);
+                    dataRow.Cells[gridPolicOfDutyOrder].AddParagraph(item.PolicOfDuty);
 
                     if (StaticHelper.HasLongitudeAnLatitudeColumns(_vm.SelectedProtocolType))
                     {
@@ -819,13 +818,13 @@ namespace AlcoholTesterUploader.WPF.Views
                             // Coordinates are cut to their first 6 characters to fit the 1 cm
                             // column. For example, "22.543096" becomes "22.543", and shorter
                             // values stay as they are.
-                            registrantRow.Cells[gridLatitudeOrder]
+                            dataRow.Cells[gridLatitudeOrder]
                                 .AddParagraph(item.Latitude.Length < 6 ? item.Latitude : item.Latitude.Substring(0, 6));
                         }
 
                         if (!item.Longitude.IsNullOrWhiteSpace())
                         {
-                            registrantRow.Cells[gridLongitudeOrder].AddParagraph(item.Longitude.Length < 6
+                            dataRow.Cells[gridLongitudeOrder].AddParagraph(item.Longitude.Length < 6
                                 ? item.Longitude
                                 : item.Longitude.Substring(0, 6));
                         }
