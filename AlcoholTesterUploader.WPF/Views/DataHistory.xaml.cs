@@ -66,7 +66,7 @@ namespace AlcoholTesterUploader.WPF.Views
                 Visibility.Visible;
         }
 
-        private void AvliableComPortsCombox_OnDropDownOpened(object sender, EventArgs e)
+        private void SerialNumbersCombox_OnDropDownOpened(object sender, EventArgs e)
         {
             // The list is rebuilt each time the drop-down opens, so it reflects the state at that
             // moment.
@@ -462,7 +462,7 @@ namespace AlcoholTesterUploader.WPF.Views
         /// Visibility follows the selected protocol on every change. The four India columns appear
         /// only in the grid and are never exported.
         /// </summary>
-        private void AvliableComPortsCombox_OnSelectionChanged(object sender, SelectionChangedEventArgs e)
+        private void SerialNumbersCombox_OnSelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             var protocolType = _vm.SelectedProtocolType;
 
