@@ -57,10 +57,9 @@ namespace AlcoholTestUploader.Application
             _dbContext.SaveChanges();
         }
 
-        public string[] GetAllDevicesModel()
+        public string[] GetAllDeviceNumbers()
         {
-            // Despite its name, this returns the distinct device numbers found in stored records,
-            // not model names.
+            // The distinct device numbers found in stored records.
             return _dbContext.TestDatas.AsNoTracking().Select(item => item.DeviceNumber).Distinct().ToArray();
         }
 

@@ -9,7 +9,7 @@ namespace AlcoholTestUploader.Core.Interfaces
 
         void ClearAll(string deviceNumber);
 
-        string[] GetAllDevicesModel();
+        string[] GetAllDeviceNumbers();
 
         List<TestData> GetDatasByDeviceNumber(string deviceNumber);
 

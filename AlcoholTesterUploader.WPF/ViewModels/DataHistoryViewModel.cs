@@ -80,7 +80,7 @@ namespace AlcoholTesterUploader.WPF.ViewModels
         public void RefreshSerialNumbers()
         {
             var selectedSerialNumber = SelectedSerialNumber;
-            SerialNumbers = _testDataManager.GetAllDevicesModel();
+            SerialNumbers = _testDataManager.GetAllDeviceNumbers();
             OnPropertyChanged(nameof(SerialNumbers));
             SelectedSerialNumber = selectedSerialNumber;
         }
